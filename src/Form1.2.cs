@@ -181,6 +181,9 @@ namespace SharpWipe
 
             if (eraseAllDrive == true)
             {
+                string drive = comboBox4.Text;
+                tmrDriveProgress.Enabled = false;
+                lblShowDriveOp.Visible = false;
                 checkBox2.Checked = false;
                 checkBox2.Enabled = true;
                 chkErase.Enabled = true;
@@ -196,12 +199,11 @@ namespace SharpWipe
 
                 // FillAndErase builds its path as the drive text plus a backslash, so a root such
                 // as "C:\" gives a doubled separator. The delete is therefore tried with both
-                // spellings, and any failure is ignored.
-                try
-                {
-                    Directory.Delete(comboBox4.Text + "tmpSecErase", true);
-                    Directory.Delete(comboBox4.Text + "\\tmpSecErase", true);
-                }
+                // spellings of the drive read before the resets above cleared it, each on its own,
+                // and any failure is ignored.
+                try { Directory.Delete(drive + "tmpSecErase", true); }
+                catch { }
+                try { Directory.Delete(drive + "\\tmpSecErase", true); }
                 catch { }
 
                 // Clears the NoDrives value set by HideDrive when the drive job started, so the
@@ -233,6 +235,9 @@ namespace SharpWipe
 
             if (eraseFreeDrive == true)
             {
+                string drive = comboBox2.Text;
+                tmrDriveProgress.Enabled = false;
+                lblShowDriveOp.Visible = false;
                 checkBox2.Checked = false;
                 checkBox2.Enabled = true;
                 chkErase.Enabled = true;
@@ -246,11 +251,9 @@ namespace SharpWipe
                 eraseFreeDrive = false;
                 comboBox2.SelectedIndex = -1;
 
-                try
-                {
-                    Directory.Delete(comboBox2.Text + "tmpSecErase", true);
-                    Directory.Delete(comboBox2.Text + "\\tmpSecErase", true);
-                }
+                try { Directory.Delete(drive + "tmpSecErase", true); }
+                catch { }
+                try { Directory.Delete(drive + "\\tmpSecErase", true); }
                 catch { }
 
                 UnhideDrive();
@@ -298,9 +301,11 @@ namespace SharpWipe
 
                 this.Visible = false;
 
-                // ShowDialog blocks here until Form2 closes, while this form stays hidden.
+                // ShowDialog blocks here until Form2 closes, while this form stays hidden; a
+                // cancelled countdown brings it back.
                 Form2 frm2 = new Form2();
                 frm2.ShowDialog();
+                this.Visible = true;
             }
             else
                 if(chkStatus.Checked == true)
@@ -432,7 +437,7 @@ namespace SharpWipe
         /// <summary>
         /// delMode 0 marks a file/folder run, while button8_Click sets 1 for free space. The root
         /// folder is recorded in lstFolders before the worker walks it, so AfterErase can remove
-        /// the root last. The tab control stays disabled until AfterErase re-enables it.
+        /// the root last. The tab control stays disabled until the listing ends.
         /// </summary>
         private void button9_Click(object sender, EventArgs e)
         {
@@ -811,6 +816,7 @@ namespace SharpWipe
                     lblShowDriveOp.Text = "      Erasing drive " + comboBox4.Text + "...";
                     lblShowDriveOp.Visible = true;
                     EraseEntireDrive.RunWorkerAsync();
+                    tmrDriveProgress.Enabled = true;
                     this.Size = new System.Drawing.Size(412, 470);
                     this.MaximumSize = new System.Drawing.Size(412, 470);
                     this.MinimumSize = new System.Drawing.Size(412, 470);

@@ -16,7 +16,6 @@ namespace SharpWipe
     using System.Management;
     using System.Web;
     using System.Windows.Forms;
-    using Microsoft.WindowsAPICodePack.Shell;
     using Microsoft.WindowsAPICodePack.Taskbar;
     using Microsoft.Win32;
     using XCoolForm;

@@ -29,18 +29,55 @@ namespace SharpWipe
 {
     public partial class Form1 : XCoolForm.XCoolForm
     {
-     
+        int IndexToRemove, FilesToDelete, i6, done, delMode, pb, dodRoundNo;
+        bool prevUnerasedFiles, modeSec = true, firstTime = true, adminMode, eraseFreeDrive,
+            eraseAllDrive, eraseED, eraseCookies, eraseTIF, eraseTemp, tempFilesAdded,
+            runningBrowser, runEraser, filesMoreThan20, pSeudo = true, zeRos, dODx3, dODx7;
+        double freeSpaceInBytes;
+        string filename, draggedFolder, CurFile, prevlblLeft;
+        // Absolute, because the Run key starts the program from any folder.
+        string pathFilesToErase = Path.Combine(Application.StartupPath, "FilesToErase.lst");
+        byte[] _array = new byte[16777216];
+        Wipe wipe = new Wipe();
+
+        const int BCM_SETSHIELD = 0x160C;
+
+        [DllImport("user32")]
+        static extern uint SendMessage(IntPtr hWnd, uint msg, uint wParam, IntPtr lParam);
+
+        /// <summary>
+        /// Opens path as kernel32's CreateFile would, through a managed FileStream (Mono has no
+        /// CreateFile). The stream is kept from finalizing, so the handle stays open for its
+        /// caller, which wraps it in a FileStream of its own.
+        /// </summary>
+        static SafeFileHandle CreateFile(string path, FileAccess access, FileShare share,
+            IntPtr securityAttributes, FileMode mode, int flags, IntPtr template)
+        {
+            FileStream stream = new FileStream(path, mode, access, share, 1, (FileOptions)flags);
+            GC.SuppressFinalize(stream);
+            return stream.SafeFileHandle;
+        }
+
+        public Form1()
+        {
+            InitializeComponent();
+            wipe.PassInfoEvent += new PassInfoEventHandler(wipe_PassInfoEvent);
+            wipe.WipeDoneEvent += new WipeDoneEventHandler(wipe_WipeDoneEvent);
+            wipe.WipeErrorEvent += new WipeErrorEventHandler(wipe_WipeErrorEvent);
+        }
+
 
         /// <summary>
         /// Records one finished file by removing the entry at IndexToRemove from the visible queue
         /// and adding a placeholder to listBox3. The count of listBox3 is the completion counter,
         /// and the batch-end block runs only when it equals listBox1's count.
         /// </summary>
-        private void WipeDone()
+        private void WipeDone(bool failed = false)
         {
-            
-            lblInfo.Text = "File erased";
-            listBox2.Items.RemoveAt(IndexToRemove);
+            // A failed file stays in the visible queue, so the next removal index steps past it.
+            lblInfo.Text = failed ? "Error" : "File erased";
+            if (failed) IndexToRemove++;
+            else listBox2.Items.RemoveAt(IndexToRemove);
             listBox3.Items.Add("S");
             // Example: with FilesToDelete 10 and i6 at 4, the label reads "6 files left".
             lblLeft.Text = FilesToDelete - i6 - 1 + 1 + " files left";
@@ -122,10 +159,13 @@ namespace SharpWipe
                 // listBox1 again mirrors listBox2 for the next run.
                 listBox1.Items.Clear();
 
-                // Stopping both timers ends thread launching and progress updates. Otherwise
-                // timer2 would keep re-arming timer1.
+                // Stopping the timers ends thread launching and progress updates. Otherwise
+                // timer2 would keep re-arming timer1 or timer4. The completion counter is
+                // cleared for the next batch, whichever button starts it.
                 timer1.Enabled = false;
                 timer2.Enabled = false;
+                timer4.Enabled = false;
+                listBox3.Items.Clear();
                 foreach(object obj in listBox2.Items)
                 {
                     if (listBox1.Items.Contains(obj) == false)
@@ -641,6 +681,8 @@ namespace SharpWipe
                 listBox1.Items.RemoveAt(listBox1.Items.Count - 1);
                 listBox2.Items.RemoveAt(listBox2.Items.Count - 1);
                 prevUnerasedFiles = true;
+                runEraser = true;
+                timer3.Enabled = true;
 
             }
             catch (Exception exc) { }
