@@ -666,8 +666,7 @@ namespace SharpWipe
             this.EraseBrowserCookies.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.EraseBrowserCookies_RunWorkerCompleted);
             this.groupBox1.BringToFront();
             this.AllowDrop = true;
-            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.None;
             this.ClientSize = new System.Drawing.Size(396, 401);
             this.Controls.Add(this.tabControl1);
             this.Controls.Add(this.pb1);
