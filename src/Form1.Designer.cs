@@ -628,13 +628,13 @@ namespace SharpWipe
             this.toolTip1.SetToolTip(this.pictureBox1, "Options");
             this.fb1.Description = "Choose a folder to erase";
             this.ofd.Title = "Choose files to erase";
-            this.timer1.Interval = 250;
+            this.timer1.Interval = 100;
             this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
             this.timer2.Interval = 100;
             this.timer2.Tick += new System.EventHandler(this.timer2_Tick);
             this.timer3.Interval = 1000;
             this.timer3.Tick += new System.EventHandler(this.timer3_Tick);
-            this.timer4.Interval = 250;
+            this.timer4.Interval = 100;
             this.timer4.Tick += new System.EventHandler(this.timer4_Tick);
             this.timer5.Enabled = true;
             this.timer5.Interval = 500;

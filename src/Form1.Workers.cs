@@ -141,6 +141,7 @@ namespace SharpWipe
             {
                 dodRoundNo = round + 1;
                 rounds[round](path, worker);
+                createdFile.Dispose();
             }
         }
 

@@ -45,17 +45,21 @@ namespace SharpWipe
         [DllImport("user32")]
         static extern uint SendMessage(IntPtr hWnd, uint msg, uint wParam, IntPtr lParam);
 
+        // The stream behind the last CreateFile handle. Mono's FileStream does not close a handle
+        // it is given, so the drive fill closes this one after each round to free its space.
+        FileStream createdFile;
+
         /// <summary>
         /// Opens path as kernel32's CreateFile would, through a managed FileStream (Mono has no
         /// CreateFile). The stream is kept from finalizing, so the handle stays open for its
         /// caller, which wraps it in a FileStream of its own.
         /// </summary>
-        static SafeFileHandle CreateFile(string path, FileAccess access, FileShare share,
+        SafeFileHandle CreateFile(string path, FileAccess access, FileShare share,
             IntPtr securityAttributes, FileMode mode, int flags, IntPtr template)
         {
-            FileStream stream = new FileStream(path, mode, access, share, 1, (FileOptions)flags);
-            GC.SuppressFinalize(stream);
-            return stream.SafeFileHandle;
+            createdFile = new FileStream(path, mode, access, share, 1, (FileOptions)flags);
+            GC.SuppressFinalize(createdFile);
+            return createdFile.SafeFileHandle;
         }
 
         public Form1()
