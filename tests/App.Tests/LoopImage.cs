@@ -46,7 +46,7 @@ namespace App.Tests
 
         public void Dispose()
         {
-            try { Run("umount", Root); }
+            try { Run("umount", "-l " + Root); }
             catch { }
             try { Directory.Delete(Root); File.Delete(image); }
             catch { }
