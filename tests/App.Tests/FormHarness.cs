@@ -35,6 +35,12 @@ namespace App.Tests
             {
                 foreach (Form open in Application.OpenForms)
                 {
+                    if (open is Form2 && open.Visible)
+                    {
+                        Messages.Add(open.Text);
+                        open.Close();
+                        break;
+                    }
                     if (open.GetType().Name != "MessageBoxForm" || !open.Visible) continue;
                     Messages.Add((string)open.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(open));
                     open.DialogResult = Answer;
