@@ -1012,9 +1012,9 @@ namespace SharpWipe
                     k = reader.ReadToEnd();
                 }
 
-                // Drops the final two characters; for example "a\r\nb\r\n" becomes "a\r\nb". Text
-                // shorter than two characters throws, which the catch swallows.
-                txtErrFiles.Text = k.Substring(0, k.Length - 2);
+                // Drops the final line break that WriteLine added; for example "a\r\nb\r\n"
+                // becomes "a\r\nb" on Windows, and an empty list "\n" becomes "" elsewhere.
+                txtErrFiles.Text = k.Substring(0, k.Length - Environment.NewLine.Length);
 
 
 

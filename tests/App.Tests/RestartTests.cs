@@ -55,16 +55,15 @@ namespace App.Tests
             {
                 string[] files = { h.File("q1.txt"), h.File("q2.txt") };
                 h.Drop("Form1_DragDrop", files);
-                h.Get<TextBox>("txtErrFiles").Text = files[1] + Environment.NewLine;
                 h.Get<TextBox>("txtErrors").Text = files[1] + ": failed";
                 h.Call("SaveFormData");
                 using (FormHarness admin = new FormHarness(h.Dir))
                 {
                     Assert.True(admin.Get<bool>("adminMode"));
                     Assert.Equal(files[1] + ": failed", admin.Get<TextBox>("txtErrors").Text.Trim());
-                    Assert.Equal(files[1], admin.Get<TextBox>("txtErrFiles").Text.Trim());
+                    Assert.Equal("", admin.Get<TextBox>("txtErrFiles").Text);
                     foreach (string name in new[] { "listBox1", "listBox2" })
-                        Assert.Subset(new System.Collections.Generic.HashSet<string>(admin.Get<ListBox>(name).Items.Cast<string>()), new System.Collections.Generic.HashSet<string>(files));
+                        Assert.Equal(files, admin.Get<ListBox>(name).Items.Cast<string>());
                     Assert.Empty(Directory.GetFiles(h.Dir, "*.secerase"));
                 }
             }
