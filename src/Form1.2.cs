@@ -501,9 +501,9 @@ namespace SharpWipe
             {
                 comboBox2.Enabled = true;
                 button8.Enabled = true;
+                chkDrive.Checked = false;
                 trackBar1.Value = 1;
                 lblPass.Text = "[1]";
-                chkDrive.Checked = false;
                 eraseAllDrive = false;  
             }
             else
@@ -820,9 +820,9 @@ namespace SharpWipe
                     this.Size = new System.Drawing.Size(412, 470);
                     this.MaximumSize = new System.Drawing.Size(412, 470);
                     this.MinimumSize = new System.Drawing.Size(412, 470);
+
+                    HideDrive();
                 }
-                
-                HideDrive();                
             }
             else
                 MessageBox.Show("No drive selected", "SecErase");  
@@ -838,9 +838,9 @@ namespace SharpWipe
             {
                 comboBox4.Enabled = true;
                 button12.Enabled = true;
+                checkBox2.Checked = false;
                 trackBar1.Value = 1;
                 lblPass.Text = "[1]";
-                checkBox2.Checked = false;
                 eraseFreeDrive = false;  
             }
             else
@@ -1051,31 +1051,36 @@ namespace SharpWipe
 
                         foreach (Process process in processRunning)
                         {
-                            process.Kill();
+                            try { process.Kill(); }
+                            catch (InvalidOperationException) { }
                         }
                         processRunning = Process.GetProcessesByName("chrome");
 
                         foreach (Process process in processRunning)
                         {
-                            process.Kill();
+                            try { process.Kill(); }
+                            catch (InvalidOperationException) { }
                         }
                         processRunning = Process.GetProcessesByName("firefox");
 
                         foreach (Process process in processRunning)
                         {
-                            process.Kill();
+                            try { process.Kill(); }
+                            catch (InvalidOperationException) { }
                         }
                         processRunning = Process.GetProcessesByName("safari");
 
                         foreach (Process process in processRunning)
                         {
-                            process.Kill();
+                            try { process.Kill(); }
+                            catch (InvalidOperationException) { }
                         }
                         processRunning = Process.GetProcessesByName("opera");
 
                         foreach (Process process in processRunning)
                         {
-                            process.Kill();
+                            try { process.Kill(); }
+                            catch (InvalidOperationException) { }
                         }
                     }
                 }
@@ -1144,7 +1149,8 @@ namespace SharpWipe
 
                         foreach (Process process in processRunning)
                         {
-                            process.Kill();
+                            try { process.Kill(); }
+                            catch (InvalidOperationException) { }
                         }
                     }
                 }

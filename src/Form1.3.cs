@@ -130,6 +130,7 @@ namespace SharpWipe
                 File.Delete(this.pathFilesToErase);
                 key2.DeleteValue("SecErase");
             }
+            key2.Close();
         }
 
         private void SaveFormData()
@@ -288,14 +289,14 @@ namespace SharpWipe
                     num = (int)((this.freeSpaceInBytes - driveFreeSpace) / this.freeSpaceInBytes * 100.0);
                 else
                     num = 2 + (int)((this.freeSpaceInBytes - driveFreeSpace) / this.freeSpaceInBytes * 98.0);
-                // If the taskbar call or a bar value outside the control's range throws, the catch
+                // If a bar value outside the control's range or the taskbar call throws, the catch
                 // skips the rest of this update without reporting it.
                 try
                 {
+                    this.pb1.Value = num;
                     var key2 = TaskbarManager.Instance;
                     key2.SetProgressState(TaskbarProgressBarState.Normal);
                     key2.SetProgressValue(num, 100);
-                    this.pb1.Value = num;
                 }
                 catch
                 {
@@ -310,10 +311,10 @@ namespace SharpWipe
                     num = 2 + (int)((this.freeSpaceInBytes - driveFreeSpace) / this.freeSpaceInBytes * 98.0);
                 try
                 {
+                    this.pb1.Value = num;
                     var key2 = TaskbarManager.Instance;
                     key2.SetProgressState(TaskbarProgressBarState.Normal);
                     key2.SetProgressValue(num, 100);
-                    this.pb1.Value = num;
                 }
                 catch
                 {
@@ -326,10 +327,10 @@ namespace SharpWipe
                 num = 1 + 33 * (this.dodRoundNo - 1) + (int)((this.freeSpaceInBytes - driveFreeSpace) / this.freeSpaceInBytes * 33.0);
                 try
                 {
+                    this.pb1.Value = num;
                     var key2 = TaskbarManager.Instance;
                     key2.SetProgressState(TaskbarProgressBarState.Normal);
                     key2.SetProgressValue(num, 100);
-                    this.pb1.Value = num;
                 }
                 catch
                 {
@@ -342,10 +343,10 @@ namespace SharpWipe
                 num = 2 + 14 * (this.dodRoundNo - 1) + (int)((this.freeSpaceInBytes - driveFreeSpace) / this.freeSpaceInBytes * 14.0);
                 try
                 {
+                    this.pb1.Value = num;
                     var key2 = TaskbarManager.Instance;
                     key2.SetProgressState(TaskbarProgressBarState.Normal);
                     key2.SetProgressValue(num, 100);
-                    this.pb1.Value = num;
                 }
                 catch
                 {

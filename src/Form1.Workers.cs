@@ -79,16 +79,17 @@ namespace SharpWipe
         }
 
         /// <summary>
-        /// Reads draggedFolder at once, since leaving the list clears it, and walks it as a picked
-        /// folder.
+        /// Walks each folder of one drop, handed in as the argument, as a picked folder.
         /// </summary>
         private void bwAddFromDrag_DoWork(object sender, DoWorkEventArgs e)
         {
-            string folder = draggedFolder;
             Invoke(new MethodInvoker(delegate
             {
-                fb1.SelectedPath = folder;
-                AddFilesToListFolder();
+                foreach (string folder in (List<string>)e.Argument)
+                {
+                    fb1.SelectedPath = folder;
+                    AddFilesToListFolder();
+                }
             }));
         }
 

@@ -115,6 +115,7 @@ namespace SharpWipe
                             RegistryKey rk2 = Registry.CurrentUser.OpenSubKey
                             ("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
                             rk2.DeleteValue("SecErase");
+                            rk2.Close();
 
                         }
                         
@@ -281,8 +282,9 @@ namespace SharpWipe
 
 
         /// <summary>
-        /// Runs on a thread started by button1_Click after the dialog has closed, so ofd.FileNames
-        /// already holds the selection. Duplicates are checked in each list separately.
+        /// Runs on the UI thread, invoked from the thread that button1_Click starts after the
+        /// dialog has closed, so ofd.FileNames already holds the selection. Duplicates are checked
+        /// in each list separately.
         /// </summary>
         private void AddFilesToListButton()
         {
@@ -313,7 +315,7 @@ namespace SharpWipe
             if (DialogResult.OK == dr)
             {
 
-                Thread thr1 = new Thread(AddFilesToListButton);
+                Thread thr1 = new Thread(() => Invoke(new MethodInvoker(AddFilesToListButton)));
                 thr1.Start();
 
             }
@@ -491,20 +493,21 @@ namespace SharpWipe
         }
 
         /// <summary>
-        /// A path containing a dot is treated as a file and queued in both lists. Any other path is
-        /// treated as a folder: it is recorded in lstFolders for later deletion and handed to
-        /// bwAddFromDrag through the shared draggedFolder field. Example: "C:\docs\a.txt" is
-        /// queued, while "C:\docs\old" goes to the worker.
+        /// A path that is not a folder is treated as a file and queued in both lists. A folder is
+        /// recorded in lstFolders for later deletion, and all the dropped folders are handed to
+        /// bwAddFromDrag at once, after the loop. Example: "C:\docs\a.txt" is queued, while
+        /// "C:\docs\old" goes to the worker.
         /// </summary>
         private void listBox2_DragDrop(object sender, DragEventArgs e)
         {
             try
             {
                 string[] files = (string[])e.Data.GetData(DataFormats.FileDrop, false);
+                List<string> folders = new List<string>();
 
                 for (int i = 0; i < files.Length; i++)
                 {
-                    if (files[i].Contains(".") == true)
+                    if (!Directory.Exists(files[i]))
                     {
                         if (!listBox1.Items.Contains(files[i]))
                             listBox1.Items.Add(files[i]);
@@ -517,7 +520,7 @@ namespace SharpWipe
                         draggedFolder = files[i];
                         lstFolders.Items.Add(draggedFolder);
 
-                        bwAddFromDrag.RunWorkerAsync();
+                        folders.Add(draggedFolder);
                         
                     }
 
@@ -525,6 +528,8 @@ namespace SharpWipe
 
 
                 }
+                if (folders.Count > 0)
+                    bwAddFromDrag.RunWorkerAsync(folders);
                     
                 tmrEnDis.Enabled = true;
                 lblLeft.Text = listBox1.Items.Count + " files";
@@ -537,7 +542,7 @@ namespace SharpWipe
         }
 
         /// <summary>
-        /// Leaving the list re-enables tmrEnDis and clears the folder handed to the drag worker.
+        /// Leaving the list re-enables tmrEnDis and clears draggedFolder, the last folder dropped.
         /// </summary>
         private void listBox2_MouseLeave(object sender, EventArgs e)
         {

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace App.Tests
@@ -61,6 +62,29 @@ namespace App.Tests
                     Assert.False(h.Get<Timer>("tmrDriveProgress").Enabled);
                     Assert.True(drive.Free > 40 * 1024 * 1024, "free " + drive.Free + h.Get<TextBox>("txtErrors").Text);
                 }
+            }
+        }
+
+        [Fact]
+        public void EntireDriveEraseAnsweredNoLeavesTheDriveShownAndUntouched()
+        {
+            using (LoopImage drive = new LoopImage())
+            using (FormHarness h = new FormHarness())
+            {
+                File.WriteAllText(Path.Combine(drive.Root, "b.txt"), "stays");
+                h.Answer = DialogResult.No;
+                h.Check("chkDrive");
+                h.Get<ComboBox>("comboBox4").SelectedItem = drive.Root;
+                // The letter a pick of "E:\" leaves there, one that HideDrive hides.
+                h.Get<ComboBox>("comboBox3").Text = "E";
+                h.Click("button12");
+                h.Pump(300);
+
+                Assert.Equal("Erase entire drive ?", h.Messages.Single());
+                using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Policies\Explorer"))
+                    Assert.Null(key == null ? null : key.GetValue("NoDrives"));
+                Assert.Equal("stays", File.ReadAllText(Path.Combine(drive.Root, "b.txt")));
+                Assert.True(h.Get<TabControl>("tabControl1").Enabled);
             }
         }
     }

@@ -53,15 +53,28 @@ namespace App.Tests
         {
             using (FormHarness h = new FormHarness())
             {
-                string root = Path.Combine(h.Dir, "dropped");
+                string root = Path.Combine(h.Dir, "dropped.v1");
                 string[] files = MakeTree(root);
                 h.Drop("listBox2_DragDrop", root);
                 h.PumpUntil(() => h.Count("listBox2") == files.Length);
                 AssertListed(h, root, files);
 
-                string single = h.File("single.txt");
+                string single = h.File("single");
                 h.Drop("listBox2_DragDrop", single);
                 Assert.Contains(single, h.Get<ListBox>("listBox1").Items.Cast<string>());
+                Assert.DoesNotContain(single, h.Get<ListBox>("lstFolders").Items.Cast<string>());
+            }
+        }
+
+        [Fact]
+        public void FoldersDroppedTogetherAreAllListed()
+        {
+            using (FormHarness h = new FormHarness())
+            {
+                string[] files = MakeTree(Path.Combine(h.Dir, "one")).Concat(MakeTree(Path.Combine(h.Dir, "two"))).ToArray();
+                h.Drop("listBox2_DragDrop", Path.Combine(h.Dir, "one"), Path.Combine(h.Dir, "two"));
+                h.PumpUntil(() => h.Count("listBox2") == files.Length);
+                Assert.Equal(files.OrderBy(f => f), h.Get<ListBox>("listBox1").Items.Cast<string>().OrderBy(f => f));
             }
         }
 
