@@ -38,24 +38,20 @@ namespace SharpWipe
             long count = listBox2.Items.Count;
 
             Queue<string> queue = new Queue<string>();
-            List<string> files = new List<string>();
 
             queue.Enqueue(fb1.SelectedPath);
 
             while (queue.Count > 0)
             {
                 string dir = queue.Dequeue();
-                string[] fileNames;
 
                 try
                 {
-                    fileNames = Directory.GetFiles(dir);
-                    string[] subDirs = Directory.GetFiles(dir);
+                    string[] fileNames = Directory.GetFiles(dir);
 
-                    for (int i = 0; i < subDirs.Length; i++) 
+                    for (int i = 0; i < fileNames.Length; i++) 
                     { 
-                        string filename = subDirs[i];
-                        files.Add(filename);
+                        string filename = fileNames[i];
                         
                         // Contains scans the whole list, so each add costs time in proportion to
                         // the files already listed. A path that is already present is neither
@@ -70,7 +66,7 @@ namespace SharpWipe
                         lblLeft.Text = count + " files";
                     }
 
-                    subDirs = Directory.GetDirectories(dir);
+                    string[] subDirs = Directory.GetDirectories(dir);
 
                     for (int i = 0; i < subDirs.Length; i++)
                     {
@@ -111,24 +107,20 @@ namespace SharpWipe
             long count = listBox2.Items.Count;
 
             Queue<string> queue = new Queue<string>();
-            List<string> files = new List<string>();
 
             queue.Enqueue(comboBox1.Text);
 
             while (queue.Count > 0)
             {
                 string dir = queue.Dequeue();
-                string[] fileNames;
 
                 try
                 {
-                    fileNames = Directory.GetFiles(dir);
-                    string[] subDirs = Directory.GetFiles(dir);
+                    string[] fileNames = Directory.GetFiles(dir);
 
-                    for (int i = 0; i < subDirs.Length; i++)
+                    for (int i = 0; i < fileNames.Length; i++)
                     {
-                        string filename = subDirs[i];
-                        files.Add(filename);
+                        string filename = fileNames[i];
 
                         if (!listBox1.Items.Contains(filename))
                             listBox1.Items.Add(filename);
@@ -140,7 +132,7 @@ namespace SharpWipe
                         lblLeft.Text = count + " files";
                     }
 
-                    subDirs = Directory.GetDirectories(dir);
+                    string[] subDirs = Directory.GetDirectories(dir);
 
                     for (int i = 0; i < subDirs.Length; i++)
                     {
@@ -354,39 +346,39 @@ namespace SharpWipe
         /// </summary>
         void FillAndErase()
         {
-            double frespa = 0;
-            string temporal = "~tmpFileSecErase";
+            double freeChunks;
+            string tempName = "~tmpFileSecErase";
 
             // Strips ":\" so that "D:\" becomes "D", the form GetFreeSpace passes to DriveInfo. A
             // result of -1 means the drive could not be read, and then the loop below runs zero
             // times.
-            frespa = GetFreeSpace(comboBox2.Text.Replace(":\\", ""));
+            freeChunks = GetFreeSpace(comboBox2.Text.Replace(":\\", ""));
 
-            MessageBox.Show(frespa + "");
+            MessageBox.Show(freeChunks + "");
 
-            string pathToBoot;
+            string tempPath;
 
             if (!Directory.Exists(comboBox2.Text + "\\tmpSecErase"))
                 Directory.CreateDirectory(comboBox2.Text + "\\tmpSecErase");
                         
-            for (double x = 0; x < frespa; x++)
+            for (double x = 0; x < freeChunks; x++)
             {
                 // The loop counter is a double, so the file names carry its text form, for example
                 // "~tmpFileSecErase0", "~tmpFileSecErase1" and so on.
-                pathToBoot = comboBox2.Text + "\\tmpSecErase\\" + temporal + x;
+                tempPath = comboBox2.Text + "\\tmpSecErase\\" + tempName + x;
                 try
                 {
-                    using (FileStream temporalfile = new FileStream(pathToBoot, FileMode.Create, FileAccess.Write, FileShare.None))
+                    using (FileStream tempFile = new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.None))
                     {
                         // SetLength sets the file's size to 5242880 bytes without writing data
                         // here. A file that cannot be created, for example because the disk is
                         // already full, is skipped silently by the catch.
-                        temporalfile.SetLength(5242880); //5242880
+                        tempFile.SetLength(5242880);
 
-                        if (!listBox1.Items.Contains(pathToBoot))
-                            listBox1.Items.Add(pathToBoot);
-                        if (!listBox2.Items.Contains(pathToBoot))
-                            listBox2.Items.Add(pathToBoot);
+                        if (!listBox1.Items.Contains(tempPath))
+                            listBox1.Items.Add(tempPath);
+                        if (!listBox2.Items.Contains(tempPath))
+                            listBox2.Items.Add(tempPath);
                     }
                 }
                 catch { }
@@ -406,11 +398,11 @@ namespace SharpWipe
         /// Returns the available free space as a count of whole 5 MiB chunks, or -1 if DriveInfo
         /// throws. For example, 1073741824 free bytes / 5242880 = 204.8, which truncates to 204.
         /// </summary>
-        private double GetFreeSpace(string driv)
+        private double GetFreeSpace(string drive)
         {
             try
             {
-                DriveInfo driveInfo = new DriveInfo(driv);
+                DriveInfo driveInfo = new DriveInfo(drive);
 
                 double freeSpace = driveInfo.AvailableFreeSpace;
                 return Math.Truncate(freeSpace / 5242880);
@@ -573,31 +565,32 @@ namespace SharpWipe
             try
             {
                 
-                // The single & evaluates both sides. The index check keeps i6 within the
-                // FilesToDelete files; once i6 reaches FilesToDelete, only the final branch runs.
-                if (lblInfo.Text == "File erased" & i6 < FilesToDelete) 
+                // The single & evaluates both sides. The index check keeps filesStarted within the
+                // FilesToDelete files; once filesStarted reaches FilesToDelete, only the final branch
+                // runs.
+                if (lblInfo.Text == "File erased" & filesStarted < FilesToDelete) 
                 {
-                    filename = listBox1.Items[i6].ToString();
+                    filename = listBox1.Items[filesStarted].ToString();
                     label2.Text = "Deleting " + filename;
                     Thread T = new Thread(StartWipeFile2);
                     T.Start();                    
-                    // Remaining count after this file starts. For example, FilesToDelete 10 and i6
-                    // 3 shows "6 files left", and i6 then becomes 4.
-                    lblLeft.Text = (FilesToDelete - i6 - 1) + " files left";  
-                    i6 += 1;
+                    // Remaining count after this file starts. For example, FilesToDelete 10 and
+                    // filesStarted 3 shows "6 files left", and filesStarted then becomes 4.
+                    lblLeft.Text = (FilesToDelete - filesStarted - 1) + " files left";  
+                    filesStarted += 1;
                     timer2.Enabled = true;
                 }
                 else
                 {
                     // On an error the next file still starts, but the files-left label is not
                     // updated.
-                    if (lblInfo.Text == "Error" & i6 < FilesToDelete)
+                    if (lblInfo.Text == "Error" & filesStarted < FilesToDelete)
                     {
-                        filename = listBox1.Items[i6].ToString();
+                        filename = listBox1.Items[filesStarted].ToString();
                         label2.Text = "Deleting " + filename;
                         Thread T = new Thread(StartWipeFile);
                         T.Start(); 
-                        i6 += 1;
+                        filesStarted += 1;
                         timer2.Enabled = true;
                     }
                     else
@@ -629,7 +622,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("4", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
                 if (comboBox3.Text == "D")
                 {
@@ -638,7 +631,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("8", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
                 if (comboBox3.Text == "E")
                 {
@@ -647,7 +640,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("10", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
                 if (comboBox3.Text == "F")
                 {
@@ -656,7 +649,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("20", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
                 if (comboBox3.Text == "G")
                 {
@@ -665,7 +658,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("40", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
                 if (comboBox3.Text == "H")
                 {
@@ -674,7 +667,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("80", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
                 if (comboBox3.Text == "I")
                 {
@@ -683,7 +676,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("100", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
                 if (comboBox3.Text == "J")
                 {
@@ -692,7 +685,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("200", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
                 if (comboBox3.Text == "K")
                 {
@@ -701,7 +694,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("400", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
                 if (comboBox3.Text == "All Drive")
                 {
@@ -710,7 +703,7 @@ namespace SharpWipe
                     hidedrivescurrentuserkey.SetValue("NoDrives", Convert.ToInt32("3ffffff", 16), Microsoft.Win32.RegistryValueKind.DWord);
                     hidedrivescurrentuserkey.Close();
 
-                    restart();
+                    RestartExplorer();
                 }
             }
             catch
@@ -722,9 +715,8 @@ namespace SharpWipe
         /// Ends every running process whose name is "explorer". Processes that have already exited
         /// between the listing and Kill throw, and callers catch that.
         /// </summary>
-        private void restart()
+        private void RestartExplorer()
         {
-            Process restart = new Process();
             Process[] processes = Process.GetProcesses();
             for (int i = 0; i < processes.Length; i++)
             {
@@ -746,8 +738,8 @@ namespace SharpWipe
                 hidedrivescurrentuserkey.DeleteValue("NoDrives");
                 hidedrivescurrentuserkey.Close();
 
-                restart();
-                restart();
+                RestartExplorer();
+                RestartExplorer();
             }
             catch { } 
         }
@@ -1037,7 +1029,7 @@ namespace SharpWipe
                     runningBrowser = true;
                 }
 
-                Process[] processRunning = Process.GetProcessesByName("iexplore");
+                Process[] processRunning;
 
                 // If the user agrees, every process with one of the five names is killed without
                 // any request to close, so unsaved work in those browsers is lost.

@@ -32,10 +32,10 @@ namespace SharpWipe
             // only and the later lookups still run.
             try
             {
-                var key2 = Registry.LocalMachine.OpenSubKey("Hardware\\Description\\System\\CentralProcessor\\0", RegistryKeyPermissionCheck.ReadSubTree);
+                var cpuKey = Registry.LocalMachine.OpenSubKey("Hardware\\Description\\System\\CentralProcessor\\0", RegistryKeyPermissionCheck.ReadSubTree);
                 // If the registry key is absent, OpenSubKey returns null and this line throws,
                 // which the catch turns into "Processor : Unknown".
-                this.txtSysInfo.Text = this.txtSysInfo.Text + Environment.NewLine + Environment.NewLine + key2.GetValue("ProcessorNameString");
+                this.txtSysInfo.Text = this.txtSysInfo.Text + Environment.NewLine + Environment.NewLine + cpuKey.GetValue("ProcessorNameString");
             }
             catch
             {
@@ -111,7 +111,7 @@ namespace SharpWipe
         {
             // The per-user Run key makes Windows start the program at this user's next logon; the
             // key is opened writable so the value can be added or removed.
-            RegistryKey key2 = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            RegistryKey runKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             if (this.eraseOnRestart.Checked)
             {
                 // StreamWriter with only a path overwrites the file, so the list always holds only
@@ -121,16 +121,16 @@ namespace SharpWipe
                 streamWriter.Close();
                 // The value holds the full executable path, so the program launches from where it
                 // is installed, whatever directory is current at logon.
-                key2.SetValue("SecErase", Application.ExecutablePath);
+                runKey.SetValue("SecErase", Application.ExecutablePath);
             }
             else
             {
                 // Unchecking removes both the saved list and the Run entry, so nothing runs at the
                 // next logon.
                 File.Delete(this.pathFilesToErase);
-                key2.DeleteValue("SecErase");
+                runKey.DeleteValue("SecErase");
             }
-            key2.Close();
+            runKey.Close();
         }
 
         private void SaveFormData()
@@ -280,7 +280,7 @@ namespace SharpWipe
             double driveFreeSpace = driveInfo.TotalFreeSpace;
             int num;
 
-            if (this.pSeudo)
+            if (this.pseudoRandom)
             {
                 // Progress is the share of the baseline free space now used. With a baseline of
                 // 1000 and 400 free, that is 600/1000*100 = 60; when eraseED is set, 2 is reserved
@@ -294,15 +294,15 @@ namespace SharpWipe
                 try
                 {
                     this.pb1.Value = num;
-                    var key2 = TaskbarManager.Instance;
-                    key2.SetProgressState(TaskbarProgressBarState.Normal);
-                    key2.SetProgressValue(num, 100);
+                    var taskbar = TaskbarManager.Instance;
+                    taskbar.SetProgressState(TaskbarProgressBarState.Normal);
+                    taskbar.SetProgressValue(num, 100);
                 }
                 catch
                 {
                 }
             }
-            if (this.zeRos)
+            if (this.zeros)
             {
                 // Same formula as the random-data case.
                 if (!this.eraseED)
@@ -312,15 +312,15 @@ namespace SharpWipe
                 try
                 {
                     this.pb1.Value = num;
-                    var key2 = TaskbarManager.Instance;
-                    key2.SetProgressState(TaskbarProgressBarState.Normal);
-                    key2.SetProgressValue(num, 100);
+                    var taskbar = TaskbarManager.Instance;
+                    taskbar.SetProgressState(TaskbarProgressBarState.Normal);
+                    taskbar.SetProgressValue(num, 100);
                 }
                 catch
                 {
                 }
             }
-            if (this.dODx3)
+            if (this.dodThreeRounds)
             {
                 // Each of three rounds covers 33 points after a start of 1. In round 2 at half
                 // full that is 1 + 33 + 16 = 50, and a full round 3 reaches 1 + 66 + 33 = 100.
@@ -328,15 +328,15 @@ namespace SharpWipe
                 try
                 {
                     this.pb1.Value = num;
-                    var key2 = TaskbarManager.Instance;
-                    key2.SetProgressState(TaskbarProgressBarState.Normal);
-                    key2.SetProgressValue(num, 100);
+                    var taskbar = TaskbarManager.Instance;
+                    taskbar.SetProgressState(TaskbarProgressBarState.Normal);
+                    taskbar.SetProgressValue(num, 100);
                 }
                 catch
                 {
                 }
             }
-            if (this.dODx7)
+            if (this.dodSevenRounds)
             {
                 // Each of seven rounds covers 14 points after a start of 2. In round 3 at half
                 // full that is 2 + 28 + 7 = 37, and a full round 7 reaches 2 + 84 + 14 = 100.
@@ -344,9 +344,9 @@ namespace SharpWipe
                 try
                 {
                     this.pb1.Value = num;
-                    var key2 = TaskbarManager.Instance;
-                    key2.SetProgressState(TaskbarProgressBarState.Normal);
-                    key2.SetProgressValue(num, 100);
+                    var taskbar = TaskbarManager.Instance;
+                    taskbar.SetProgressState(TaskbarProgressBarState.Normal);
+                    taskbar.SetProgressValue(num, 100);
                 }
                 catch
                 {
@@ -360,10 +360,10 @@ namespace SharpWipe
             // three flags, so at most one progress branch runs per tick.
             if (this.radioButton3.Checked)
             {
-                this.pSeudo = true;
-                this.dODx3 = false;
-                this.dODx7 = false;
-                this.zeRos = false;
+                this.pseudoRandom = true;
+                this.dodThreeRounds = false;
+                this.dodSevenRounds = false;
+                this.zeros = false;
             }
         }
 
@@ -371,10 +371,10 @@ namespace SharpWipe
         {
             if (this.radioButton4.Checked)
             {
-                this.pSeudo = false;
-                this.dODx3 = true;
-                this.dODx7 = false;
-                this.zeRos = false;
+                this.pseudoRandom = false;
+                this.dodThreeRounds = true;
+                this.dodSevenRounds = false;
+                this.zeros = false;
             }
         }
 
@@ -382,10 +382,10 @@ namespace SharpWipe
         {
             if (this.radioButton6.Checked)
             {
-                this.pSeudo = false;
-                this.dODx3 = false;
-                this.dODx7 = false;
-                this.zeRos = true;
+                this.pseudoRandom = false;
+                this.dodThreeRounds = false;
+                this.dodSevenRounds = false;
+                this.zeros = true;
             }
         }
 
@@ -396,10 +396,10 @@ namespace SharpWipe
             RadioButton radio = sender as RadioButton;
             if (radio != null && radio.Checked)
             {
-                this.pSeudo = false;
-                this.dODx3 = false;
-                this.dODx7 = true;
-                this.zeRos = false;
+                this.pseudoRandom = false;
+                this.dodThreeRounds = false;
+                this.dodSevenRounds = true;
+                this.zeros = false;
             }
         }
 

@@ -63,7 +63,7 @@ namespace SharpWipe
         {
             for (int i = 0; i < FilesToDelete; i++)
             {
-                i6 = i + 1;
+                filesStarted = i + 1;
                 wipe.WipeFile(listBox1.Items[i].ToString(), trackBar1.Value);
             }
         }
@@ -130,11 +130,11 @@ namespace SharpWipe
             string path = drive + "\\tmpSecErase\\~tmpFileSecErase";
 
             Action<string, BackgroundWorker>[] rounds;
-            if (dODx3)
+            if (dodThreeRounds)
                 rounds = new Action<string, BackgroundWorker>[] { WriteFileSeq0, WriteFileSeq1, WriteFileSeq };
-            else if (dODx7)
+            else if (dodSevenRounds)
                 rounds = new Action<string, BackgroundWorker>[] { WriteFileSeq0, WriteFileSeq1, WriteFileSeq, WriteFileSeqSingle, WriteFileSeq0, WriteFileSeq1, WriteFileSeq };
-            else if (zeRos)
+            else if (zeros)
                 rounds = new Action<string, BackgroundWorker>[] { WriteFileSeq0 };
             else
                 rounds = new Action<string, BackgroundWorker>[] { WriteFileSeq };

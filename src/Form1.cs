@@ -1,8 +1,9 @@
 /*
  * Runs a window that queues files, erases them one at a time and cleans up afterwards. listBox2 is
  * the visible queue the user edits, listBox1 is a hidden working copy that is erased in order by
- * index i6, and listBox3 counts finished files. Files arrive by drag-and-drop, by file dialog or
- * through a breadth-first drive walk, and every path adds to both lists while skipping duplicates.
+ * index filesStarted, and listBox3 counts finished files. Files arrive by drag-and-drop, by file
+ * dialog or through a breadth-first drive walk, and every path adds to both lists while skipping
+ * duplicates.
  * EraseFiles locks the UI and either starts the NormalErase worker or starts timer1, which
  * launches one StartWipeFile thread per tick, while timer2 updates progress and re-arms timer1 or
  * timer4. WipeDone records each finished file, and once all are done it deletes collected folders,
@@ -29,15 +30,16 @@ namespace SharpWipe
 {
     public partial class Form1 : XCoolForm.XCoolForm
     {
-        int IndexToRemove, FilesToDelete, i6, done, delMode, pb, dodRoundNo;
+        int IndexToRemove, FilesToDelete, filesStarted, done, delMode, pb, dodRoundNo;
         bool prevUnerasedFiles, modeSec = true, firstTime = true, adminMode, eraseFreeDrive,
             eraseAllDrive, eraseED, eraseCookies, eraseTIF, eraseTemp, tempFilesAdded,
-            runningBrowser, runEraser, filesMoreThan20, pSeudo = true, zeRos, dODx3, dODx7;
+            runningBrowser, runEraser, filesMoreThan20, pseudoRandom = true, zeros, dodThreeRounds,
+            dodSevenRounds;
         double freeSpaceInBytes;
         string filename, draggedFolder, CurFile, prevlblLeft;
         // Absolute, because the Run key starts the program from any folder.
         string pathFilesToErase = Path.Combine(Application.StartupPath, "FilesToErase.lst");
-        byte[] _array = new byte[16777216];
+        byte[] fillBuffer = new byte[16777216];
         Wipe wipe = new Wipe();
 
         const int BCM_SETSHIELD = 0x160C;
@@ -83,12 +85,12 @@ namespace SharpWipe
             if (failed) IndexToRemove++;
             else listBox2.Items.RemoveAt(IndexToRemove);
             listBox3.Items.Add("S");
-            // Example: with FilesToDelete 10 and i6 at 4, the label reads "6 files left".
-            lblLeft.Text = FilesToDelete - i6 - 1 + 1 + " files left";
+            // Example: with FilesToDelete 10 and filesStarted at 4, the label reads "6 files left".
+            lblLeft.Text = FilesToDelete - filesStarted + " files left";
             
           
             // Completion is judged by finished wipes, not by threads started, because timer1
-            // advances i6 as soon as it launches a thread.
+            // advances filesStarted as soon as it launches a thread.
             if (listBox1.Items.Count == listBox3.Items.Count)
             {
                 // done = 1 makes timer2 clear the taskbar progress and shrink the window back to
@@ -124,7 +126,7 @@ namespace SharpWipe
                     }
                
                 }
-                catch (Exception xe)
+                catch (Exception)
                 {
 
                 }
@@ -144,7 +146,7 @@ namespace SharpWipe
                             
                             
                         }
-                        catch (Exception ex)
+                        catch (Exception)
                         {
 
                          
@@ -153,7 +155,7 @@ namespace SharpWipe
                     }
                     lstFolders.Items.Clear();
                 }
-                catch (Exception exy)
+                catch (Exception)
                 {
 
                
@@ -178,7 +180,7 @@ namespace SharpWipe
                 }
                 // Resetting the index and the removal position makes the next batch start at the
                 // first entry.
-                i6 = 0;
+                filesStarted = 0;
                 IndexToRemove=0;
                 button1.Enabled = true;
                 button2.Enabled = true;
@@ -694,7 +696,7 @@ namespace SharpWipe
                 timer3.Enabled = true;
 
             }
-            catch (Exception exc) { }
+            catch (Exception) { }
             // BCM_SETSHIELD sent through SendMessage draws the elevation shield on these buttons,
             // and the native button draws it only with FlatStyle.System.
             butElev1.FlatStyle = FlatStyle.System;
@@ -736,8 +738,7 @@ namespace SharpWipe
         /// Creates a file at path and writes a 16 MiB buffer of random bytes into it repeatedly
         /// until a write fails or the worker asks to cancel, then deletes the file. Any existing
         /// file is deleted first because CreateNew fails when the path exists. The same buffer is
-        /// reused for every write, so the content repeats every 16777216 bytes. _array must hold at
-        /// least that many bytes, or the first Write throws and the loop ends at once.
+        /// reused for every write, so the content repeats every 16777216 bytes.
         /// </summary>
         private void WriteFileSeq(string path, BackgroundWorker worker)
         {
@@ -746,9 +747,9 @@ namespace SharpWipe
             new FileInfo(path).Delete();
 
             Random random = new Random();
-            for (int i = 0; i < _array.Length; i++)
+            for (int i = 0; i < fillBuffer.Length; i++)
             {
-                _array[i] = (byte)random.Next(0, 255);
+                fillBuffer[i] = (byte)random.Next(0, 255);
             }
 
             // Opens through CreateFile to obtain a SafeFileHandle with no sharing, so no other
@@ -772,7 +773,7 @@ namespace SharpWipe
             // Wraps the handle in a FileStream with a 16777216-byte buffer, opened for
             // asynchronous use.
             var writeFs = new FileStream(fileHandle, FileAccess.ReadWrite,
-    16777216, true);
+    fillBuffer.Length, true);
             bool shouldContinue = true;
             // Cancellation is checked before each write, but the write in that same pass still
             // runs, so one more block is written after a cancel request. A failing write, such as
@@ -787,7 +788,7 @@ namespace SharpWipe
                         shouldContinue = false;
 
                     }
-                    writeFs.Write(_array, 0, 16777216);
+                    writeFs.Write(fillBuffer, 0, fillBuffer.Length);
                 }
                 catch
                 {
@@ -814,9 +815,9 @@ namespace SharpWipe
 
             new FileInfo(path).Delete();
 
-            for (int i = 0; i < _array.Length; i++)
+            for (int i = 0; i < fillBuffer.Length; i++)
             {
-                _array[i] = 0;
+                fillBuffer[i] = 0;
             }
 
             SafeFileHandle fileHandle = CreateFile(
@@ -836,7 +837,7 @@ namespace SharpWipe
             }
 
             var writeFs = new FileStream(fileHandle, FileAccess.ReadWrite,
-    16777216, true);
+    fillBuffer.Length, true);
             bool shouldContinue = true;
             while (shouldContinue == true)
             {
@@ -848,7 +849,7 @@ namespace SharpWipe
                         shouldContinue = false;
 
                     }
-                    writeFs.Write(_array, 0, 16777216);
+                    writeFs.Write(fillBuffer, 0, fillBuffer.Length);
                 }
                 catch
                 {
@@ -874,9 +875,9 @@ namespace SharpWipe
 
             new FileInfo(path).Delete();
 
-            for (int i = 0; i < _array.Length; i++)
+            for (int i = 0; i < fillBuffer.Length; i++)
             {
-                _array[i] = 0x05;
+                fillBuffer[i] = 0x05;
             }
 
             SafeFileHandle fileHandle = CreateFile(
@@ -896,7 +897,7 @@ namespace SharpWipe
             }
 
             var writeFs = new FileStream(fileHandle, FileAccess.ReadWrite,
-    16777216, true);
+    fillBuffer.Length, true);
             bool shouldContinue = true;
             while (shouldContinue == true)
             {
@@ -908,7 +909,7 @@ namespace SharpWipe
                         shouldContinue = false;
 
                     }
-                    writeFs.Write(_array, 0, 16777216);
+                    writeFs.Write(fillBuffer, 0, fillBuffer.Length);
                 }
                 catch
                 {
@@ -934,9 +935,9 @@ namespace SharpWipe
 
             new FileInfo(path).Delete();
 
-            for (int i = 0; i < _array.Length; i++)
+            for (int i = 0; i < fillBuffer.Length; i++)
             {
-                _array[i] = 0x1;
+                fillBuffer[i] = 0x1;
             }
 
             SafeFileHandle fileHandle = CreateFile(
@@ -956,7 +957,7 @@ namespace SharpWipe
             }
 
             var writeFs = new FileStream(fileHandle, FileAccess.ReadWrite,
-    16777216, true);
+    fillBuffer.Length, true);
             bool shouldContinue = true;
             while (shouldContinue == true)
             {
@@ -968,7 +969,7 @@ namespace SharpWipe
                         shouldContinue = false;
 
                     }
-                    writeFs.Write(_array, 0, 16777216);
+                    writeFs.Write(fillBuffer, 0, fillBuffer.Length);
                 }
                 catch
                 {
@@ -1009,17 +1010,16 @@ namespace SharpWipe
 
 
 
-                string k;
-                k = string.Empty;
+                string errFiles;
 
                 using (var reader = new StreamReader("4736-9586-0948-3284-3382.secerase", Encoding.UTF8))
                 {
-                    k = reader.ReadToEnd();
+                    errFiles = reader.ReadToEnd();
                 }
 
                 // Drops the final line break that WriteLine added; for example "a\r\nb\r\n"
                 // becomes "a\r\nb" on Windows, and an empty list "\n" becomes "" elsewhere.
-                txtErrFiles.Text = k.Substring(0, k.Length - Environment.NewLine.Length);
+                txtErrFiles.Text = errFiles.Substring(0, errFiles.Length - Environment.NewLine.Length);
 
 
 
@@ -1033,10 +1033,10 @@ namespace SharpWipe
                 if (!this.listBox2.Items.Contains(saved2)) this.listBox2.Items.AddRange(saved2);
                 this.listBox2.Items.RemoveAt(listBox2.Items.Count - 1);
                 var objReader = new System.IO.StreamReader("1245-9865-5542-1126.secerase");
-                string FileNamex = objReader.ReadToEnd();
+                string errors = objReader.ReadToEnd();
                 objReader.Close();
 
-                txtErrors.Text = FileNamex;
+                txtErrors.Text = errors;
 
                 // Text of two characters or fewer, such as a lone line break, counts as no errors.
                 // That lets WipeDone's empty check pass later.
@@ -1069,33 +1069,33 @@ namespace SharpWipe
 
         /// <summary>
         /// Launches at most one wipe thread per tick. While lblInfo reads "File erased" or "Error"
-        /// and i6 is below FilesToDelete, it takes listBox1 entry i6, sets filename, starts
-        /// StartWipeFile, advances i6 and enables timer2. Example: with 3 files and i6 at 0, file 0
-        /// starts, the label reads "2 files left" and i6 becomes 1. Any other label text only
-        /// enables timer2.
+        /// and filesStarted is below FilesToDelete, it takes listBox1 entry filesStarted, sets
+        /// filename, starts StartWipeFile, advances filesStarted and enables timer2. Example: with 3
+        /// files and filesStarted at 0, file 0 starts, the label reads "2 files left" and
+        /// filesStarted becomes 1. Any other label text only enables timer2.
         /// </summary>
         private void timer1_Tick(object sender, EventArgs e)
         {
             try
             {
-                if ((lblInfo.Text == "File erased" && i6 < FilesToDelete))
+                if (lblInfo.Text == "File erased" && filesStarted < FilesToDelete)
                 {
-                    filename = listBox1.Items[i6].ToString();
+                    filename = listBox1.Items[filesStarted].ToString();
                     label2.Text = "Deleting " + filename;
                     Thread thr = new Thread(StartWipeFile);
                     thr.Start();
-                    lblLeft.Text = FilesToDelete - (i6) - 1 + " files left";
-                    i6 = i6 + 1;
+                    lblLeft.Text = FilesToDelete - filesStarted - 1 + " files left";
+                    filesStarted = filesStarted + 1;
                     timer2.Enabled = true;
                 }
-                else if (lblInfo.Text == "Error" && i6 < FilesToDelete)
+                else if (lblInfo.Text == "Error" && filesStarted < FilesToDelete)
                 {
                     // The error branch advances without updating the files-left label.
-                    filename = listBox1.Items[i6].ToString();
+                    filename = listBox1.Items[filesStarted].ToString();
                     label2.Text = "Deleting " + filename;
                     Thread thr = new Thread(StartWipeFile);
                     thr.Start();
-                    i6 = i6 + 1;
+                    filesStarted = filesStarted + 1;
                     timer2.Enabled = true;
                 }
                 else
@@ -1103,14 +1103,15 @@ namespace SharpWipe
                     timer2.Enabled = true;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
         }
 
         /// <summary>
-        /// Computes an integer percentage from files started. Example: i6 3 of 8 gives 300/8 = 37.
+        /// Computes an integer percentage from files started. Example: filesStarted 3 of 8 gives
+        /// 300/8 = 37.
         /// While done is 0 it shows that value on the taskbar and the progress bar; once done, it
         /// clears both and restores the 412×440 size.
         /// </summary>
@@ -1118,7 +1119,7 @@ namespace SharpWipe
         {
            
             
-            pb = i6 * 100 / FilesToDelete;
+            pb = filesStarted * 100 / FilesToDelete;
 
             TaskbarManager tbm = TaskbarManager.Instance;
                 
@@ -1140,12 +1141,13 @@ namespace SharpWipe
            
             try
             {
-                // i6 - 1 is the file most recently launched, and at i6 0 the first entry is used.
+                // filesStarted - 1 is the file most recently launched, and at filesStarted 0 the first
+                // entry is used.
                 // An empty list throws here, which skips re-arming either timer.
-                if (i6 > 0)
-                    CurFile = listBox1.Items[i6 - 1].ToString();
+                if (filesStarted > 0)
+                    CurFile = listBox1.Items[filesStarted - 1].ToString();
                 else
-                    CurFile = listBox1.Items[i6].ToString();
+                    CurFile = listBox1.Items[filesStarted].ToString();
 
                 // delMode picks which timer continues the loop: 0 re-arms timer1, and any other
                 // value re-arms timer4.
@@ -1154,7 +1156,7 @@ namespace SharpWipe
                 else
                     timer4.Enabled = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -1265,7 +1267,7 @@ namespace SharpWipe
 
         /// <summary>
         /// Walks the tree under comboBox1.Text breadth-first with a queue. Each folder's files go
-        /// into lst and both queues, and each subfolder goes into lstFolders and txtErrFolders and
+        /// into both queues, and each subfolder goes into lstFolders and txtErrFolders and
         /// is enqueued. Because parents are dequeued before children, lstFolders lists shallower
         /// folders first, which WipeDone's backward deletion relies on. The counter starts at the
         /// existing queue size, so the label continues from there.
@@ -1276,9 +1278,6 @@ namespace SharpWipe
             long i = listBox2.Items.Count;
             Queue<string> que = new Queue<string>();
 
-
-
-            List<string> lst = new List<string>();
             que.Enqueue(comboBox1.Text);
             while (que.Count > 0)
             {
@@ -1291,30 +1290,25 @@ namespace SharpWipe
 
 
                     String[] files = System.IO.Directory.GetFiles(dir);
-                    String[] subDirs = System.IO.Directory.GetFiles(dir);
 
-                    // At this point subDirs holds the folder's file paths, so this loop adds
-                    // files.
-                    foreach (String FileInfo in subDirs)
+                    foreach (String file in files)
                     {
-                        lst.Add(FileInfo);
-                        if (!listBox1.Items.Contains(FileInfo))
-                            listBox1.Items.Add(FileInfo);
-                        if (!listBox2.Items.Contains(FileInfo))
-                            listBox2.Items.Add(FileInfo);
+                        if (!listBox1.Items.Contains(file))
+                            listBox1.Items.Add(file);
+                        if (!listBox2.Items.Contains(file))
+                            listBox2.Items.Add(file);
                         i++;
                         lblInfo.Text = "Listing files...";
                         lblLeft.Text = i + " files";
                     }
-                    // subDirs is reused for the subfolder paths of the same folder.
-                    subDirs = System.IO.Directory.GetDirectories(dir);
-                    foreach (String FileInfo in subDirs)
+                    String[] subDirs = System.IO.Directory.GetDirectories(dir);
+                    foreach (String subDir in subDirs)
                     {
-                        lstFolders.Items.Add(FileInfo);
-                        txtErrFolders.Text = txtErrFolders.Text + FileInfo + Environment.NewLine;
+                        lstFolders.Items.Add(subDir);
+                        txtErrFolders.Text = txtErrFolders.Text + subDir + Environment.NewLine;
                         // A folder that cannot be read throws into the catch below, so only that
                         // folder is skipped and the walk continues.
-                        que.Enqueue(FileInfo); // <- Enqueue new folders. This way all(!) subfolders will be searched.
+                        que.Enqueue(subDir); // <- Enqueue new folders. This way all(!) subfolders will be searched.
                     }
                 }
                 catch (Exception)
